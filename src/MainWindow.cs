@@ -13,6 +13,7 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Input;
+using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Animation;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Windows.Storage.Pickers;
@@ -129,6 +130,22 @@ namespace Ambient
                     column.Width = new GridLength(column.ActualWidth);
                 }
             }
+        }
+
+        private static T? FindAncestor<T>(DependencyObject obj) where T : DependencyObject
+        {
+            DependencyObject? current = obj;
+            while (current is not null)
+            {
+                if (current is T match)
+                {
+                    return match;
+                }
+
+                current = VisualTreeHelper.GetParent(current);
+            }
+
+            return null;
         }
 
         private async void AddFolderButton_Click(object sender, RoutedEventArgs e)
