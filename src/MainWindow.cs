@@ -802,6 +802,5 @@ namespace Ambient
 
             public string DisplayName { get; }
         }
-#pragma warning restore CA1416
     }
 }
