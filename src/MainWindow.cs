@@ -22,7 +22,7 @@ using WinRT.Interop;
 
 namespace Ambient
 {
-    public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window
+    public sealed partial class MainWindow : Window
     {
         private const int AppModelErrorNoPackage = 15700;
         private readonly ObservableCollection<FolderSource> _folderSources = new();
