@@ -423,7 +423,7 @@ namespace Ambient
             }
         }
 
-        private void PauseButton_Click(object sender, RoutedEventArgs e)
+        private void FullscreenPlayPauseButton_Click(object sender, RoutedEventArgs e)
         {
             if (_isPlaying)
             {
